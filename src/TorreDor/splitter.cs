@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Microsoft.VisualBasic.FileIO;
+using System.Windows.Forms;
+
+namespace TorreDor {
+    public static class Ret {
+        public static List<string> list = new List<string>();
+    }
+
+    public class Splitter {
+        public List<string> Run(string src, string dest) {
+            if (!File.Exists(src)) throw new FileNotFoundException();
+            if (!Directory.Exists(dest)) throw new DirectoryNotFoundException();
+            PdfReader orgPdf = new PdfReader(src);
+            string basename = Path.GetFileNameWithoutExtension(src);
+            // Zero-pads page numbers to the width of the page count: with 120 pages, page 7
+            // becomes name-007.pdf.
+            int digit = orgPdf.NumberOfPages.ToString().Length;
+            MainForm form = new MainForm();
+            // A new MainForm supplies only its Text as the temp folder name.
+            DirectoryInfo temp1 = new DirectoryInfo(Path.GetTempPath() + @"\" + form.Text);
+            if (temp1.Exists) temp1.Delete(true);       // delete temporary directory if exists.
+            DirectoryInfo temp2 = new DirectoryInfo(Path.GetTempPath() + @"\" + form.Text);
+            temp2.Create();                         // create temporary dir
+
+            for (int i = 1; i <= orgPdf.NumberOfPages; i++) {
+                Document document = new Document();
+                // Doubled braces stay placeholders after this Format; only the width is filled in.
+                String file_format = String.Format(@"{{0}}\{{1}}-{{2:D{0}}}.pdf", digit);
+                String file = String.Format(file_format, temp2, basename, i);
+                PdfCopy copy = new PdfCopy(document, new FileStream(file, FileMode.Create));
+                document.Open();
+                copy.AddPage(copy.GetImportedPage(orgPdf, i));
+                document.Close();
+            } //end for
+            // The static list is cleared here and returned on every call.
+            Ret.list.Clear();
+            FileSystemWatcher watcher = new FileSystemWatcher();
+            watcher.Path = dest;
+            watcher.Filter = "*.pdf";
+            watcher.Changed += new FileSystemEventHandler(changed);
+            watcher.Created += new FileSystemEventHandler(changed);
+            // Collects paths of pdf files created or changed in dest during the copy.
+            watcher.EnableRaisingEvents = true;
+            FileSystem.CopyDirectory(temp2.ToString(), dest, UIOption.AllDialogs);
+            watcher.EnableRaisingEvents = false;
+            watcher.Dispose();
+            watcher = null;
+            temp2.Delete(true);
+            orgPdf.Close();
+            return Ret.list;
+        }
+        private void changed(object sender, FileSystemEventArgs e) {
+            try {
+                Ret.list.Add(e.FullPath);
+            } catch (Exception ex) {
+                throw ex;
+            }
+        }
+
+    }
+}
