@@ -17,6 +17,7 @@ using System.Resources;
 [assembly: AssemblyCulture("")]
 
 [assembly: NeutralResourcesLanguage( "en" )]
+[assembly: InternalsVisibleTo("TorreDor.Tests")]
 
 // ComVisible を false に設定すると、その型はこのアセンブリ内で COM コンポーネントから
 // 参照不可能になります。COM からこのアセンブリ内の型にアクセスする場合は、
