@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Microsoft.VisualBasic.FileIO;
@@ -47,6 +48,17 @@ namespace TorreDor {
             // Collects paths of pdf files created or changed in dest during the copy.
             watcher.EnableRaisingEvents = true;
             FileSystem.CopyDirectory(temp2.ToString(), dest, UIOption.AllDialogs);
+            // The watcher reports on its own thread after the copy returns: wait, a few seconds at
+            // most, until it has named every page copied.
+            List<string> pages = new List<string>();
+            foreach (FileInfo page in temp2.GetFiles("*.pdf")) pages.Add(page.Name);
+            DateTime limit = DateTime.Now.AddSeconds(5);
+            while (DateTime.Now < limit) {
+                lock (Ret.list) {
+                    if (pages.TrueForAll(page => Ret.list.Exists(p => Path.GetFileName(p) == page))) break;
+                }
+                Thread.Sleep(10);
+            }
             watcher.EnableRaisingEvents = false;
             watcher.Dispose();
             watcher = null;
@@ -56,7 +68,7 @@ namespace TorreDor {
         }
         private void changed(object sender, FileSystemEventArgs e) {
             try {
-                Ret.list.Add(e.FullPath);
+                lock (Ret.list) Ret.list.Add(e.FullPath);
             } catch (Exception ex) {
                 throw ex;
             }

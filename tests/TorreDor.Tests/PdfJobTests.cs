@@ -29,16 +29,17 @@ namespace TorreDor.Tests {
         }
 
         [Fact]
-        public void SplitWritesOneZeroPaddedFilePerPage() {
+        public void SplitWritesOneZeroPaddedFilePerPageAndNamesThem() {
             string dir = Pdfs.Folder();
             string src = Pdfs.Make(dir, "book.pdf", 12);
             string dest = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
 
-            new Splitter().Run(src, dest);
+            string[] listed = new Splitter().Run(src, dest).ToArray();
 
             string[] expected = Enumerable.Range(1, 12).Select(i => Path.Combine(dest, string.Format("book-{0:D2}.pdf", i))).ToArray();
             Assert.Equal(expected, Directory.GetFiles(dest).OrderBy(f => f).ToArray());
             Assert.All(expected, page => Assert.Equal(1, new PdfReader(page).NumberOfPages));
+            Assert.All(expected, page => Assert.Contains(page, listed));
         }
 
         [Fact]
