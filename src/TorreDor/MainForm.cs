@@ -541,6 +541,13 @@ namespace TorreDor
                     // With the default shell execution, the PDF opens in the application
                     // associated with its file type.
                     p.StartInfo.FileName = prop.Path;
+                    // Mono's shell execution on Linux never reaches the desktop's handler, so
+                    // xdg-open is asked for it there.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        p.StartInfo.FileName = "xdg-open";
+                        p.StartInfo.Arguments = "\"" + prop.Path + "\"";
+                    }
                     p.Start();
                 }
                 catch (Exception ex)
@@ -977,7 +984,7 @@ namespace TorreDor
             // 
             this.DownButton.Location = new System.Drawing.Point(8, 71);
             this.DownButton.Name = "DownButton";
-            this.DownButton.Size = new System.Drawing.Size(100, 22);
+            this.DownButton.Size = new System.Drawing.Size(100, 23);
             this.DownButton.TabIndex = 5;
             this.DownButton.Text = "下へ";
             this.DownButton.UseVisualStyleBackColor = true;
