@@ -519,7 +519,6 @@ namespace TorreDor
         {
             // 選択されていない場合
             if (this.MainList.SelectedIndices.Count == 0) return;
-            Process p;
 
             foreach (ListViewItem lvi in this.MainList.SelectedItems)
             {
@@ -532,29 +531,30 @@ namespace TorreDor
                     OriginalMessageBox_OK(string.Format(Properties.Resources.FileNotFound, prop.Path), MessageBoxIcon.Error);
                     continue;
                 }
-                p = new Process();
-
                 Configure conf = new Configure();
 
                 try
                 {
                     // With the default shell execution, the PDF opens in the application
                     // associated with its file type.
-                    p.StartInfo.FileName = prop.Path;
-                    // Mono's shell execution on Linux never reaches the desktop's handler, so
-                    // xdg-open is asked for it there.
-                    if (Environment.OSVersion.Platform == PlatformID.Unix)
-                    {
-                        p.StartInfo.FileName = "xdg-open";
-                        p.StartInfo.Arguments = "\"" + prop.Path + "\"";
-                    }
-                    p.Start();
+                    OpenWithDesktop(prop.Path);
                 }
                 catch (Exception ex)
                 {
                     OriginalMessageBox_OK(ex.Message, MessageBoxIcon.Error);
                 }
             }
+        }
+
+        /// <summary>
+        /// Opens a file or a link in the desktop's application for it.
+        /// </summary>
+        internal static void OpenWithDesktop(string target)
+        {
+            // Mono's shell execution on Linux never reaches the desktop's handler: xdg-open is
+            // asked for it there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + target + "\"");
+            else Process.Start(target);
         }
 
         private void ContextMenuStrip1_Opening(object sender, System.EventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Diagnostics;
 using System.Windows.Forms;
 
 namespace TorreDor
@@ -62,10 +61,7 @@ namespace TorreDor
 
         private void MessageLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            // Mono's shell execution on Linux never reaches the desktop's handler: xdg-open is
-            // asked for it there.
-            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + this.link + "\"");
-            else Process.Start(this.link);
+            MainForm.OpenWithDesktop(this.link);
         }
 
         /// <summary>
