@@ -27,6 +27,7 @@ namespace TorreDor {
             if (temp1.Exists) temp1.Delete(true);       // delete temporary directory if exists.
             DirectoryInfo temp2 = new DirectoryInfo(Path.GetTempPath() + @"\" + form.Text);
             temp2.Create();                         // create temporary dir
+            form.Dispose();
 
             for (int i = 1; i <= orgPdf.NumberOfPages; i++) {
                 Document document = new Document();
@@ -38,7 +39,7 @@ namespace TorreDor {
                 copy.AddPage(copy.GetImportedPage(orgPdf, i));
                 document.Close();
             } //end for
-            // The static list is cleared here and returned on every call.
+            // The static list is cleared here and copied out on every call.
             Ret.list.Clear();
             FileSystemWatcher watcher = new FileSystemWatcher();
             watcher.Path = dest;
@@ -47,28 +48,33 @@ namespace TorreDor {
             watcher.Created += new FileSystemEventHandler(changed);
             // Collects paths of pdf files created or changed in dest during the copy.
             watcher.EnableRaisingEvents = true;
-            FileSystem.CopyDirectory(temp2.ToString(), dest, UIOption.AllDialogs);
-            // The watcher reports on its own thread after the copy returns: wait, a few seconds at
-            // most, until it has named every page copied.
-            List<string> pages = new List<string>();
-            foreach (FileInfo page in temp2.GetFiles("*.pdf")) pages.Add(page.Name);
-            DateTime limit = DateTime.Now.AddSeconds(5);
-            while (DateTime.Now < limit) {
-                lock (Ret.list) {
-                    if (pages.TrueForAll(page => Ret.list.Exists(p => Path.GetFileName(p) == page))) break;
+            try {
+                FileSystem.CopyDirectory(temp2.ToString(), dest, UIOption.AllDialogs);
+                // The watcher reports on its own thread after the copy returns: wait, a few seconds at
+                // most, until it has named every page copied.
+                List<string> pages = new List<string>();
+                foreach (FileInfo page in temp2.GetFiles("*.pdf")) pages.Add(page.Name);
+                DateTime limit = DateTime.Now.AddSeconds(5);
+                while (DateTime.Now < limit) {
+                    lock (Ret.list) {
+                        if (pages.TrueForAll(page => Ret.list.Exists(p => Path.GetFileName(p) == page))) break;
+                    }
+                    Thread.Sleep(10);
                 }
-                Thread.Sleep(10);
+            } finally {
+                watcher.EnableRaisingEvents = false;
+                watcher.Dispose();
+                watcher = null;
+                temp2.Delete(true);
+                orgPdf.Close();
             }
-            watcher.EnableRaisingEvents = false;
-            watcher.Dispose();
-            watcher = null;
-            temp2.Delete(true);
-            orgPdf.Close();
-            return Ret.list;
+            // A copy, so that events still on their way and the next call's Clear leave it as it is.
+            lock (Ret.list) return new List<string>(Ret.list);
         }
         private void changed(object sender, FileSystemEventArgs e) {
             try {
-                lock (Ret.list) Ret.list.Add(e.FullPath);
+                // A page raises Created and then Changed: each path is named once.
+                lock (Ret.list) if (!Ret.list.Contains(e.FullPath)) Ret.list.Add(e.FullPath);
             } catch (Exception ex) {
                 throw ex;
             }

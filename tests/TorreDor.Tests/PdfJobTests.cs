@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -34,12 +35,14 @@ namespace TorreDor.Tests {
             string src = Pdfs.Make(dir, "book.pdf", 12);
             string dest = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
 
-            string[] listed = new Splitter().Run(src, dest).ToArray();
+            List<string> listed = new Splitter().Run(src, dest);
+            // A later split leaves the pages named before as they are.
+            new Splitter().Run(Pdfs.Make(dir, "other.pdf", 1), Directory.CreateDirectory(Path.Combine(dir, "other")).FullName);
 
             string[] expected = Enumerable.Range(1, 12).Select(i => Path.Combine(dest, string.Format("book-{0:D2}.pdf", i))).ToArray();
             Assert.Equal(expected, Directory.GetFiles(dest).OrderBy(f => f).ToArray());
             Assert.All(expected, page => Assert.Equal(1, new PdfReader(page).NumberOfPages));
-            Assert.All(expected, page => Assert.Contains(page, listed));
+            Assert.Equal(expected, listed.OrderBy(f => f).ToArray());
         }
 
         [Fact]
