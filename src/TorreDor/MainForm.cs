@@ -136,8 +136,8 @@ namespace TorreDor
 
             // ファイルパスを取得
             List<string> files = new List<string>();
-            // Paths in this list are detached copies that the finally block deletes, whether or
-            // not the merge succeeds.
+            // Paths in this list are detached copies that are deleted, whether or not the merge
+            // succeeds or even starts.
             List<string> temporary_files = new List<string>();
             bool flag = true;
             foreach (ListViewItem lvi in MainList.Items)
@@ -161,6 +161,7 @@ namespace TorreDor
                     catch (FileNotFoundException fe)
                     {
                         OriginalMessageBox_OK(Properties.Resources.FileNotFound + "\n" + fe.FileName, MessageBoxIcon.Error);
+                        foreach (string temp_file in temporary_files) File.Delete(temp_file);
                         flag = false;
                         break;
                     }
@@ -272,7 +273,7 @@ namespace TorreDor
                     // The detached copy is removed after each file, even when the split threw.
                     if (prop.OwnerPassword != null)
                     {
-                        File.Delete(conf.DetachPassword(prop.Path, prop.OwnerPassword));
+                        File.Delete(path);
                     }
                 }
             }
@@ -661,26 +662,21 @@ namespace TorreDor
                 }
                 finally
                 {
-                    Configure conf = new Configure();
-                    // Runs on success and failure alike, deleting the path DetachPassword returns
-                    // for this file and password.
-                    File.Delete(conf.DetachPassword(filename, password));
+                    // Runs on success and failure alike, deleting the copy DetachPassword made.
+                    if (temp_file != null) File.Delete(temp_file);
                 }
             }
         }
 
         private void OriginalMessageBox_OK(string text, MessageBoxIcon type)
         {
-            // The caption is the Text of a fresh MainForm, which is the title set in
-            // InitializeComponent.
-            MainForm main = new MainForm();
-            MessageBox.Show(text, main.Text, MessageBoxButtons.OK, type);
+            // The caption is this form's Text, the title set in InitializeComponent.
+            MessageBox.Show(text, this.Text, MessageBoxButtons.OK, type);
         }
 
         private DialogResult OriginalMessageBox_YesNo(string text, MessageBoxIcon type)
         {
-            MainForm main = new MainForm();
-            DialogResult result = MessageBox.Show(text, main.Text, MessageBoxButtons.YesNo, type);
+            DialogResult result = MessageBox.Show(text, this.Text, MessageBoxButtons.YesNo, type);
 
             return result;
         }

@@ -20,35 +20,37 @@ namespace TorreDor {
             }
 
             List<PdfReader> readers = new List<PdfReader>();
-            // 各PDFファイルを開く
-            foreach (string fn in src) {
-                readers.Add(new PdfReader(fn));
-            }
-
-            // 一時ファイル名決定
-            // 一時ファイルを作り，結合する
-            string tmppath = Path.GetTempPath() + Path.GetFileName(dest);
-            // The temp path uses only the destination's file name, so a same-named file already in
-            // the temp folder is overwritten.
-            using (FileStream fs = new FileStream(tmppath, FileMode.Create)) {
-                // 出力オブジェクトを作る
-                PdfCopyFields copy = new PdfCopyFields(fs);
-                // 各PDFファイルを結合する
-                foreach (PdfReader r in readers) {
-                    copy.AddDocument(r);
+            try {
+                // 各PDFファイルを開く
+                foreach (string fn in src) {
+                    readers.Add(new PdfReader(fn));
                 }
-                // Close finishes writing the merged PDF to fs, so it must run before the using
-                // block disposes the stream and before the temp file is copied.
-                copy.Close();
-            }
 
-            // 元のファイルを上書きして，一時ファイルを削除する
-            FileOp.CopyFile(tmppath, dest, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs);
-            File.Delete(tmppath);
+                // 一時ファイル名決定
+                // 一時ファイルを作り，結合する
+                string tmppath = Path.GetTempPath() + Path.GetFileName(dest);
+                // The temp path uses only the destination's file name, so a same-named file already in
+                // the temp folder is overwritten.
+                using (FileStream fs = new FileStream(tmppath, FileMode.Create)) {
+                    // 出力オブジェクトを作る
+                    PdfCopyFields copy = new PdfCopyFields(fs);
+                    // 各PDFファイルを結合する
+                    foreach (PdfReader r in readers) {
+                        copy.AddDocument(r);
+                    }
+                    // Close finishes writing the merged PDF to fs, so it must run before the using
+                    // block disposes the stream and before the temp file is copied.
+                    copy.Close();
+                }
 
-            // PDFファイルを解放する
-            foreach (PdfReader r in readers) {
-                r.Close();
+                // 元のファイルを上書きして，一時ファイルを削除する
+                FileOp.CopyFile(tmppath, dest, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs);
+                File.Delete(tmppath);
+            } finally {
+                // PDFファイルを解放する
+                foreach (PdfReader r in readers) {
+                    r.Close();
+                }
             }
         }
     }

@@ -49,12 +49,18 @@ namespace TorreDor {
             PdfReader reader = new PdfReader(path, Encoding.UTF8.GetBytes(password));
             string temp_path = Path.GetTempFileName();
 
-            using (FileStream fs = new FileStream(temp_path, FileMode.Create)) {
-                PdfCopyFields copy = new PdfCopyFields(fs);
-                copy.AddDocument(reader);
-                copy.Close();
-            } //end using
-            reader.Close();
+            try {
+                using (FileStream fs = new FileStream(temp_path, FileMode.Create)) {
+                    PdfCopyFields copy = new PdfCopyFields(fs);
+                    copy.AddDocument(reader);
+                    copy.Close();
+                } //end using
+            } catch {
+                File.Delete(temp_path);
+                throw;
+            } finally {
+                reader.Close();
+            }
 
             // The copy keeps the source file name inside the temp folder and overwrites any file
             // already there.
