@@ -415,7 +415,7 @@ namespace TorreDor
 
         private void MainList_ItemDrag(object sender, ItemDragEventArgs e)
         {
-            this.MainList.DoDragDrop((ListViewItem)e.Item, DragDropEffects.Move);
+            this.MainList.DoDragDrop(e.Item, DragDropEffects.Move);
         }
 
         private void MainList_DragOver(object sender, DragEventArgs e)
@@ -532,8 +532,6 @@ namespace TorreDor
                     OriginalMessageBox_OK(string.Format(Properties.Resources.FileNotFound, prop.Path), MessageBoxIcon.Error);
                     continue;
                 }
-                Configure conf = new Configure();
-
                 try
                 {
                     // With the default shell execution, the PDF opens in the application
@@ -605,7 +603,7 @@ namespace TorreDor
                     // "#,0" adds the culture's group separator, so 12345 pages shows as "12,345"
                     // under an English culture.
                     lvi.SubItems.Add(string.Format("{0:#,0}", number));
-                    lvi.SubItems.Add(string.Format("{0:#,0} KB", length)); ;
+                    lvi.SubItems.Add(string.Format("{0:#,0} KB", length));
                     lvi.SubItems.Add(File.GetLastWriteTime(filename).ToString());
 
                     fprop.Path = filename;
@@ -647,7 +645,7 @@ namespace TorreDor
 
                     lvi.Text = Path.GetFileName(filename);
                     lvi.SubItems.Add(string.Format("{0:#,0}", number));
-                    lvi.SubItems.Add(string.Format("{0:#,0} KB", length)); ;
+                    lvi.SubItems.Add(string.Format("{0:#,0} KB", length));
                     lvi.SubItems.Add(File.GetLastWriteTime(filename).ToString());
                     fprop.Path = filename;
                     fprop.OwnerPassword = password;
@@ -676,9 +674,7 @@ namespace TorreDor
 
         private DialogResult OriginalMessageBox_YesNo(string text, MessageBoxIcon type)
         {
-            DialogResult result = MessageBox.Show(text, this.Text, MessageBoxButtons.YesNo, type);
-
-            return result;
+            return MessageBox.Show(text, this.Text, MessageBoxButtons.YesNo, type);
         }
 
         private void LoadSetting(string path)
@@ -697,24 +693,18 @@ namespace TorreDor
                     {
                         if (svr == SecurityValidateResult.Invalid)
                         {
-                            string message = Properties.Resources.InvalidPassword;
-                            DialogResult dresult = pd.ShowDialog((IWin32Window)this, message);
-                            if (dresult == DialogResult.Cancel) return;
+                            if (pd.ShowDialog(this, Properties.Resources.InvalidPassword) == DialogResult.Cancel) return;
                         }
                         else if (svr == SecurityValidateResult.Restricted)
                         {
                             string main = Properties.Resources.RestrictedPassword;
                             string link = "http://blog.example/?p=397";
-                            int start = 0;
-                            int end = main.Length;
                             // The link spans the whole message, from 0 to main.Length.
-                            DialogResult dresult = pd.ShowDialog((IWin32Window)this, main, link, start, end);
-                            if (dresult == DialogResult.Cancel) return;
+                            if (pd.ShowDialog(this, main, link, 0, main.Length) == DialogResult.Cancel) return;
                         }
                         else
                         {
-                            DialogResult dresult = pd.ShowDialog((IWin32Window)this);
-                            if (dresult == DialogResult.Cancel) return;
+                            if (pd.ShowDialog(this) == DialogResult.Cancel) return;
                         }
                         svr = Configure.IsValidPassword(path, pd.Password);
                     } while (svr != SecurityValidateResult.Valid);
