@@ -64,7 +64,6 @@ namespace TorreDor {
             } finally {
                 watcher.EnableRaisingEvents = false;
                 watcher.Dispose();
-                watcher = null;
                 temp2.Delete(true);
                 orgPdf.Close();
             }
@@ -72,12 +71,8 @@ namespace TorreDor {
             lock (Ret.list) return new List<string>(Ret.list);
         }
         private void changed(object sender, FileSystemEventArgs e) {
-            try {
-                // A page raises Created and then Changed: each path is named once.
-                lock (Ret.list) if (!Ret.list.Contains(e.FullPath)) Ret.list.Add(e.FullPath);
-            } catch (Exception ex) {
-                throw ex;
-            }
+            // A page raises Created and then Changed: each path is named once.
+            lock (Ret.list) if (!Ret.list.Contains(e.FullPath)) Ret.list.Add(e.FullPath);
         }
 
     }
